@@ -34,7 +34,7 @@ namespace RALROREL.Common
         {
             if (BasePath == "")
             {
-                if (Apptype == AppType.None)
+                if (Apptype == AppType.NULL)
                 {
                     BasePath = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase;                                    
                     ConfigFile = System.Windows.Forms.Application.ExecutablePath + ".config";

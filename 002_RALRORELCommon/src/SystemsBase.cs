@@ -16,7 +16,7 @@ namespace RALROREL.Common
         /// <summary>
         /// 当前运行的进程名
         /// </summary>
-        public static string AppName = Process.GetCurrentProcess().ProcessName;
+        public static string AppName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
         /// <summary>
         /// 当前软件运行目录
         /// </summary>
