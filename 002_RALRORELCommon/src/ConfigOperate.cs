@@ -107,7 +107,7 @@ namespace RALROREL.Common
                     }
                     else
                     {
-                        message = ConfigurationManager.AppSettings[key];
+                        message = xmlelement.GetAttribute("value");
                         ConfigIsHaveKey = true;
                     }
                 }

@@ -188,7 +188,7 @@ namespace RALROREL.Common.Utilities
                 if (this.delimiter.Equals(this.defaultDelimiter))
                     tmpDelimiter = ",";
                 else
-                    tmpDelimiter = this.delimiter;
+                    tmpDelimiter = this.Delimiter;
                 foreach (string strLine in this)
                 {
                     delimitedText= delimitedText + strLine + tmpDelimiter;

@@ -83,7 +83,7 @@ namespace RALROREL.Common.Utilities
 			i = str_tmp.LastIndexOf(",");
 			if(i>0)
 			{
-				strField = str_tmp.Substring(0,i-1);
+				strField = str_tmp.Substring(0,i);
 			}
 			else
 			{
@@ -151,9 +151,8 @@ namespace RALROREL.Common.Utilities
 
 			int i=0;
                	
-			strSQL = strSQL.ToLower();
 			//先去掉order语句
-			i = strSQL.LastIndexOf(" order by "); //如果有ORDER字句，则清除
+			i = strSQL.ToLower().LastIndexOf(" order by "); //如果有ORDER字句，则清除
 			if(i > 0)
 			{
 				strSQL = object_SQL.Substring(0,i) ;
