@@ -671,7 +671,8 @@ namespace RALROREL.Common.Utilities
 		/// <param name="ReportURL"></param>
 		public void ShowPrintPreview(string ReportURL)
 		{
-			ShowPrintPreview(ReportURL);
+			// 在新窗口打开报表，载入后弹出浏览器的打印设置/预览
+			HttpContext.Current.Response.Write("<script language=JavaScript>var printwin=window.open('"+HttpUtility.JavaScriptStringEncode(ReportURL)+"','_blank');printwin.onload=function(){printwin.print();};</script>");
 		}
 
 		/// <summary>
