@@ -89,6 +89,7 @@ public class CommonTests
         Assert.Equal("top", config.GetXMLValueforKey(path, "name"));
         Assert.Equal("inner", config.GetXMLValueforKey(path, "db", "name"));
         Assert.Equal("", config.GetXMLValueforKey(path + ".none", "name"));
+        Assert.Equal("inner", config.GetXMLValueforKey("data.xml", "db", "name"));
 
         config.SetXMLValueForKey(path, "name", "top2");
         config.SetXMLValueForKey(path, "db", "name", "inner2");

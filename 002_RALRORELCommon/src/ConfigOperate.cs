@@ -201,7 +201,7 @@ namespace RALROREL.Common
         {
             string result = "";
         
-            if (CheckXmlFileIsExists(xmlfile))
+            if (CheckXmlFileIsExists(ref xmlfile))
             {
                 xmldocumnet = new XmlDocument();
                 xmldocumnet.Load(xmlfile);
@@ -319,7 +319,7 @@ namespace RALROREL.Common
         }
         public void SetXMLValueForKey(string xmlfile, string Table, string Keys, string Values)
         {
-            if (CheckXmlFileIsExists(xmlfile))
+            if (CheckXmlFileIsExists(ref xmlfile))
             {
                 xmldocumnet = new XmlDocument();
                 xmldocumnet.Load(xmlfile);               
@@ -340,7 +340,7 @@ namespace RALROREL.Common
         /// <param name="key">键(节点)</param>
         public void DropXMLKeyandValue(string xmlfile,string key)
         {
-            if (CheckXmlFileIsExists(xmlfile))
+            if (CheckXmlFileIsExists(ref xmlfile))
             {
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.Load(xmlfile);
@@ -391,7 +391,7 @@ namespace RALROREL.Common
         }
         public void RemoveXMLKeyandValue(string xmlfile, string Table, string key)
         {
-            if (CheckXmlFileIsExists(xmlfile))
+            if (CheckXmlFileIsExists(ref xmlfile))
             {
 
                 XmlDocument xmldoc = new XmlDocument();
@@ -403,7 +403,7 @@ namespace RALROREL.Common
         }
 
 
-        private bool CheckXmlFileIsExists(string XMLFile)
+        private bool CheckXmlFileIsExists(ref string XMLFile)
         {
             if (!File.Exists(XMLFile))
                 XMLFile = BasePath + "\\" + XMLFile;
