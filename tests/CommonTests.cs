@@ -83,13 +83,13 @@ public class CommonTests
     [Fact]
     public void ConfigOperateReadsAndChangesValuesInAnyXmlFile()
     {
-        var path = Path.Combine(MRUpdaterTests.NewDir(), "data.xml");
+        var path = Path.Combine(MRUpdaterTests.NewDir(), "values.xml");
         File.WriteAllText(path, "<root><name>top</name><db><name>inner</name><pwd>x</pwd></db><other><pwd>y</pwd></other></root>");
         var config = new ConfigOperate(path);
         Assert.Equal("top", config.GetXMLValueforKey(path, "name"));
         Assert.Equal("inner", config.GetXMLValueforKey(path, "db", "name"));
         Assert.Equal("", config.GetXMLValueforKey(path + ".none", "name"));
-        Assert.Equal("inner", config.GetXMLValueforKey("data.xml", "db", "name"));
+        Assert.Equal("inner", config.GetXMLValueforKey("values.xml", "db", "name"));
 
         config.SetXMLValueForKey(path, "name", "top2");
         config.SetXMLValueForKey(path, "db", "name", "inner2");
