@@ -108,16 +108,14 @@ public class WebTests
     static string Get(string query, string cookie = null)
     {
         string[] headers;
-        return Get(query, cookie, out headers);
+        return Host.Value.Get(query, cookie, out headers);
     }
-
-    static string Get(string query, string cookie, out string[] headers) => Host.Value.Get(query, cookie, out headers);
 
     [Fact]
     public void CookieIsSentEncodedAndReadBackPlain()
     {
         string[] headers;
-        Get("do=setcookie&v=张三 42", null, out headers);
+        Host.Value.Get("do=setcookie&v=张三 42", null, out headers);
         var pair = DES.Encrypt("user", DESType.DESMR1) + "=" + DES.Encrypt("张三 42", DESType.DESMR3);
         Assert.Contains(headers, h => h.StartsWith("Set-Cookie: " + pair + ";"));
         Assert.Contains("[张三 42][]", Get("do=getcookie", pair));
@@ -146,7 +144,7 @@ public class WebTests
             Assert.Contains(part, page);
 
         string[] headers;
-        Get("do=goto", null, out headers);
+        Host.Value.Get("do=goto", null, out headers);
         Assert.Contains("Status: 302", headers);
         Assert.Contains(headers, h => h.StartsWith("Location: ") && h.EndsWith("next.aspx"));
     }
