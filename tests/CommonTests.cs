@@ -6,7 +6,7 @@ using RALROREL.Common;
 using RALROREL.Common.Utilities;
 using Xunit;
 
-// ConfigOperate and SystemsBase keep their state in static fields: one test at a time.
+// SystemsBase keeps its state in static fields: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Runs in an AppDomain whose ApplicationBase is a temp folder, as a program started from there.
@@ -72,7 +72,9 @@ public class CommonTests
         var byPath = new ConfigOperate(path);
         Assert.Equal("v", byPath.GetValue("k"));
         byPath.SetValue("k", "new");
+        var other = new ConfigOperate(WebConfig(MRUpdaterTests.NewDir(), "<add key=\"k\" value=\"other\"/>"));
         Assert.Equal("new", byPath.GetValue("k"));
+        Assert.Equal("other", other.GetValue("k"));
         Assert.Equal("", byPath.GetValue("missing"));
 
         File.WriteAllText(path, "<configuration/>");

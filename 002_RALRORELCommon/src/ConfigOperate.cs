@@ -11,12 +11,12 @@ namespace RALROREL.Common
 {
     public class ConfigOperate
     {  
-        private static XmlNode node = null;
-        private static bool ConfigIsHaveKey = false;
+        private XmlNode node = null;
+        private bool ConfigIsHaveKey = false;
         private string message;
         private XmlElement xmlelement = null;
-        private static XmlDocument xmldocumnet;
-        private static string ConfigFile = "";
+        private XmlDocument xmldocumnet;
+        private string ConfigFile = "";
         public string BasePath = "";
         public AppType Apptype;
         public ConfigOperate()
@@ -99,7 +99,7 @@ namespace RALROREL.Common
                 }
                 else
                 {
-                    xmlelement = (XmlElement)node.SelectSingleNode(@"//add[@key='" + key + "']");
+                    xmlelement = (XmlElement)node.SelectSingleNode(@"add[@key='" + key + "']");
                     if (xmlelement == null)
                     {
                         message = "键" + key + "不存在";
@@ -144,7 +144,7 @@ namespace RALROREL.Common
             {
                 if (ConfigIsHaveKey)
                 {
-                    xmlelement = (XmlElement)node.SelectSingleNode(@"//add[@key='" + key + "']");
+                    xmlelement = (XmlElement)node.SelectSingleNode(@"add[@key='" + key + "']");
                     xmlelement.SetAttribute("value", value);
                 }
                 else
@@ -163,7 +163,7 @@ namespace RALROREL.Common
             CheckConfigIsHaveKey(key);
             if(ConfigIsHaveKey)
             {
-                node.RemoveChild(node.SelectSingleNode(@"//add[@key='" + key + "']"));
+                node.RemoveChild(node.SelectSingleNode(@"add[@key='" + key + "']"));
                 SaveConfigFile();
             }
         }
@@ -175,11 +175,13 @@ namespace RALROREL.Common
         {
             try
             {
-                XmlTextWriter xtw = new XmlTextWriter(ConfigFile, null);
-                xtw.Formatting = Formatting.Indented;
-                xmldocumnet.WriteTo(xtw);
-                xtw.Flush();
-                xtw.Close();
+                using (XmlTextWriter xtw = new XmlTextWriter(ConfigFile, null))
+                {
+                    xtw.Formatting = Formatting.Indented;
+                    xmldocumnet.WriteTo(xtw);
+                    xtw.Flush();
+                    xtw.Close();
+                }
             }
             catch (Exception err)
             {
@@ -213,7 +215,7 @@ namespace RALROREL.Common
             return result;
 
         }
-        private static void getxmlnodevalue(XmlNodeList nodelist, string key, ref string values)
+        private static bool getxmlnodevalue(XmlNodeList nodelist, string key, ref string values)
         {
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -221,15 +223,16 @@ namespace RALROREL.Common
                 {
                     values = nodelist.Item(i).InnerText;
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    getxmlnodevalue(nodelist[i].ChildNodes, key, ref values);
+                    if (getxmlnodevalue(nodelist[i].ChildNodes, key, ref values)) return true;
                 }
             }
+            return false;
         }
-        private static void getxmlnodevalue(XmlNodeList nodelist, string table, string key, ref string values)
+        private static bool getxmlnodevalue(XmlNodeList nodelist, string table, string key, ref string values)
         {
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -240,23 +243,24 @@ namespace RALROREL.Common
                         {
                             values = nodelist.Item(i).ChildNodes[j].InnerText;
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            getxmlnodevalue(nodelist.Item(i).ChildNodes[j].ChildNodes, table, key, ref values);
+                            if (getxmlnodevalue(nodelist.Item(i).ChildNodes[j].ChildNodes, table, key, ref values)) return true;
                         }
                     }
                 else
                 {
-                    getxmlnodevalue(nodelist[i].ChildNodes, table, key, ref values);
+                    if (getxmlnodevalue(nodelist[i].ChildNodes, table, key, ref values)) return true;
                 }
             }
+            return false;
         }
         public static string GetXmlValueforKey(string xmlfile, string Keys)
         {
             string result = "";
-            xmldocumnet = new XmlDocument();
+            XmlDocument xmldocumnet = new XmlDocument();
             xmldocumnet.Load(xmlfile);           
             getxmlnodevalue(xmldocumnet.ChildNodes, Keys, ref result);           
             return result;
@@ -276,7 +280,7 @@ namespace RALROREL.Common
             SetXMLValueForKey(xmlfile, "", Keys, Values);
  
         }
-        private static void setxmlvalues(XmlNodeList nodelist, string key, string values)
+        private static bool setxmlvalues(XmlNodeList nodelist, string key, string values)
         {           
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -284,16 +288,16 @@ namespace RALROREL.Common
                 {
                     nodelist.Item(i).InnerText = values;
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    setxmlvalues(nodelist[i].ChildNodes, key, values);
+                    if (setxmlvalues(nodelist[i].ChildNodes, key, values)) return true;
                 }
             }            
-           
+            return false;
         }
-        private static void setxmlvalues(XmlNodeList nodelist, string table,string key, string values)
+        private static bool setxmlvalues(XmlNodeList nodelist, string table,string key, string values)
         {
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -304,18 +308,19 @@ namespace RALROREL.Common
                         {
                             nodelist.Item(i).ChildNodes[j].InnerText = values;
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            setxmlvalues(nodelist.Item(i).ChildNodes[j].ChildNodes, table, key, values);
+                            if (setxmlvalues(nodelist.Item(i).ChildNodes[j].ChildNodes, table, key, values)) return true;
                         }
                     }
                 else
                 {
-                    setxmlvalues(nodelist[i].ChildNodes, table, key, values);
+                    if (setxmlvalues(nodelist[i].ChildNodes, table, key, values)) return true;
                 }
             }
+            return false;
         }
         public void SetXMLValueForKey(string xmlfile, string Table, string Keys, string Values)
         {
@@ -349,7 +354,7 @@ namespace RALROREL.Common
             }
  
         }
-        private static void dropxmlbykey(XmlNodeList nodelist, string key)
+        private static bool dropxmlbykey(XmlNodeList nodelist, string key)
         {            
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -357,15 +362,16 @@ namespace RALROREL.Common
                 {
                     nodelist.Item(i).RemoveAll();
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    dropxmlbykey(nodelist[i].ChildNodes, key);
+                    if (dropxmlbykey(nodelist[i].ChildNodes, key)) return true;
                 }
             }
+            return false;
         }
-        private static void dropxmlbykey(XmlNodeList nodelist,string table,string key)
+        private static bool dropxmlbykey(XmlNodeList nodelist,string table,string key)
         {
             for (int i = 0; i < nodelist.Count; i++)
             {
@@ -376,18 +382,19 @@ namespace RALROREL.Common
                         {
                             nodelist.Item(i).ChildNodes[j].RemoveAll();
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            dropxmlbykey(nodelist.Item(i).ChildNodes[j].ChildNodes,table, key);
+                            if (dropxmlbykey(nodelist.Item(i).ChildNodes[j].ChildNodes,table, key)) return true;
                         }
                     }
                 else
                 {
-                    dropxmlbykey(nodelist[i].ChildNodes,table,key);
+                    if (dropxmlbykey(nodelist[i].ChildNodes,table,key)) return true;
                 }
             }
+            return false;
         }
         public void RemoveXMLKeyandValue(string xmlfile, string Table, string key)
         {

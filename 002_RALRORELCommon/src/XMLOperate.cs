@@ -76,7 +76,7 @@ namespace RALROREL.Common
         public string GetAttribute(string xpath,string name)
         {
             XmlAttribute Node = mDoc.SelectSingleNode(xpath).Attributes[name];
-            return Node.Value;
+            return Node == null ? "" : Node.Value;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace RALROREL.Common
         /// <param name="nodelist"></param>
         /// <param name="key">key鍵名</param>
         /// <param name="values">返回值</param>
-        private static void GetXmlNodeListKeyForValue(XmlNodeList nodelist,string key,ref string values)
+        private static bool GetXmlNodeListKeyForValue(XmlNodeList nodelist,string key,ref string values)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -201,13 +201,14 @@ namespace RALROREL.Common
                 {
                     values = nodelist.Item(i).InnerText;
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    GetXmlNodeListKeyForValue(nodelist[i].ChildNodes,key,ref values);
+                    if (GetXmlNodeListKeyForValue(nodelist[i].ChildNodes,key,ref values)) return true;
                 }
             }
+            return false;
         }
 
         /// <summary>
@@ -217,7 +218,7 @@ namespace RALROREL.Common
         /// <param name="table">指定節點名</param>
         /// <param name="key">key鍵名</param>
         /// <param name="values">返回值</param>
-        private static void GetXmlNodeListKeyForValue(XmlNodeList nodelist,string table,string key,ref string values)
+        private static bool GetXmlNodeListKeyForValue(XmlNodeList nodelist,string table,string key,ref string values)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -229,19 +230,20 @@ namespace RALROREL.Common
                         {
                             values = nodelist.Item(i).ChildNodes[j].InnerText;
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            GetXmlNodeListKeyForValue(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key,ref values);
+                            if (GetXmlNodeListKeyForValue(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key,ref values)) return true;
                         }
                     }
                 }
                 else
                 {
-                    GetXmlNodeListKeyForValue(nodelist[i].ChildNodes,table,key,ref values);
+                    if (GetXmlNodeListKeyForValue(nodelist[i].ChildNodes,table,key,ref values)) return true;
                 }
             }
+            return false;
         }
 
         /// <summary>
@@ -289,7 +291,7 @@ namespace RALROREL.Common
         /// <param name="nodelist"></param>
         /// <param name="key">key鍵名</param>
         /// <param name="values">要設置的值</param>
-        private static void SetXMLNodeListKeyForValues(XmlNodeList nodelist,string key,string values)
+        private static bool SetXMLNodeListKeyForValues(XmlNodeList nodelist,string key,string values)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -297,13 +299,14 @@ namespace RALROREL.Common
                 {
                     nodelist.Item(i).InnerText = values;
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    SetXMLNodeListKeyForValues(nodelist[i].ChildNodes,key,values);
+                    if (SetXMLNodeListKeyForValues(nodelist[i].ChildNodes,key,values)) return true;
                 }
             }
+            return false;
         }
 
         /// <summary>
@@ -313,7 +316,7 @@ namespace RALROREL.Common
         /// <param name="table">指定節點名</param>
         /// <param name="key">key鍵名</param>
         /// <param name="values">要設置的值</param>
-        private static void SetXMLNodeListKeyForValues(XmlNodeList nodelist,string table,string key,string values)
+        private static bool SetXMLNodeListKeyForValues(XmlNodeList nodelist,string table,string key,string values)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -325,19 +328,20 @@ namespace RALROREL.Common
                         {
                             nodelist.Item(i).ChildNodes[j].InnerText = values;
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            SetXMLNodeListKeyForValues(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key,values);
+                            if (SetXMLNodeListKeyForValues(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key,values)) return true;
                         }
                     }
                 }
                 else
                 {
-                    SetXMLNodeListKeyForValues(nodelist[i].ChildNodes,table,key,values);
+                    if (SetXMLNodeListKeyForValues(nodelist[i].ChildNodes,table,key,values)) return true;
                 }
             }
+            return false;
         }
 
         /// <summary>
@@ -381,7 +385,7 @@ namespace RALROREL.Common
         /// </summary>
         /// <param name="nodelist"></param>
         /// <param name="key">鍵名</param>
-        private static void DeleteXMLNodeListKey(XmlNodeList nodelist,string key)
+        private static bool DeleteXMLNodeListKey(XmlNodeList nodelist,string key)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -389,13 +393,14 @@ namespace RALROREL.Common
                 {
                     nodelist.Item(i).RemoveAll();
                     i = nodelist.Count;
-                    return;
+                    return true;
                 }
                 else
                 {
-                    DeleteXMLNodeListKey(nodelist[i].ChildNodes,key);
+                    if (DeleteXMLNodeListKey(nodelist[i].ChildNodes,key)) return true;
                 }
             }
+            return false;
         }
 
         /// <summary>
@@ -404,7 +409,7 @@ namespace RALROREL.Common
         /// <param name="nodelist"></param>
         /// <param name="table"></param>
         /// <param name="key">鍵名</param>
-        private static void DeleteXMLNodeListKey(XmlNodeList nodelist,string table,string key)
+        private static bool DeleteXMLNodeListKey(XmlNodeList nodelist,string table,string key)
         {
             for(int i=0;i<nodelist.Count;i++)
             {
@@ -416,19 +421,20 @@ namespace RALROREL.Common
                         {
                             nodelist.Item(i).ChildNodes[j].RemoveAll();
                             j = nodelist.Item(i).ChildNodes.Count;
-                            break;
+                            return true;
                         }
                         else
                         {
-                            DeleteXMLNodeListKey(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key);
+                            if (DeleteXMLNodeListKey(nodelist.Item(i).ChildNodes[j].ChildNodes,table,key)) return true;
                         }
                     }
                 }
                 else
                 {
-                    DeleteXMLNodeListKey(nodelist[i].ChildNodes,table,key);
+                    if (DeleteXMLNodeListKey(nodelist[i].ChildNodes,table,key)) return true;
                 }
             }
+            return false;
         }
 
         #endregion
