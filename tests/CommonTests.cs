@@ -284,6 +284,9 @@ public class CommonTests
         Assert.Equal("a;b", list.DelimitedText);
         list.DelimitedText = "p;q;r";
         Assert.Equal(new[] { "p", "q", "r" }, list.Cast<string>());
+        var semicolons = new GStrings { DefaultDelimiter = ";" };
+        semicolons.DelimitedText = "a;b";
+        Assert.Equal("a;b", semicolons.DelimitedText);
         Assert.Throws<ArgumentException>(() => ((IList)list).Add(1));
 
         var file = Path.Combine(MRUpdaterTests.NewDir(), "list.txt");
@@ -337,8 +340,8 @@ public class CommonTests
         Assert.Equal("a&nbsp;&nbsp;&lt;b&gt;<br>", StringUtil.FormatString("a <b>\n"));
         Assert.Equal("abc...", StringUtil.FormatString("abcdef", 3));
         Assert.Equal("ab", StringUtil.Get_SafeStr(" a':\"b "));
-        Assert.Equal("&amp;&lt;i&gt;&quot;<br>", StringUtil.inHTML("&<i>\r\n"));
-        Assert.Equal(StringUtil.inHTML("&<i>\r\n"), StringUtil.outHTML("&<i>\r\n"));
+        foreach (var html in new[] { StringUtil.inHTML("&<i>\"\r\n"), StringUtil.outHTML("&<i>\"\r\n") })
+            Assert.Equal("&amp;&lt;i&gt;&quot;\r<br>", html);
         Assert.Equal("x", StringUtil.Formatoldstrtonewstr("a", "x", "a"));
         foreach (var type in new[] { "for", "replace", "split" })
             Assert.Equal(3, StringUtil.GetCountByAppointString("abababa", "ab", type));
@@ -346,6 +349,8 @@ public class CommonTests
             StringUtil.GetCountByAppointString("a", "ab", "for"), StringUtil.GetCountByAppointString("", "", "for") });
         Assert.Equal("壹佰贰拾叁元肆角伍分整", StringUtil.MoneyLowToUp(123.45m));
         Assert.Equal("壹千零伍元整", StringUtil.MoneyLowToUp(1005m));
+        Assert.Equal("贰拾元整", StringUtil.MoneyLowToUp(20m));
+        Assert.Equal("零元伍角整", StringUtil.MoneyLowToUp(0.5m));
         Assert.Equal("", s.CStr(DBNull.Value));
         Assert.Equal("1", s.Trim(" 1 "));
         Assert.True(s.IsNullOrEmpty("  "));

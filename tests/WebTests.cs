@@ -24,6 +24,10 @@ public static class WebTestPage
                 StringUtil.ClearCookie("user");
                 page.Response.Write("[" + StringUtil.GetCookie("user") + "]");
                 break;
+            case "clearall":
+                StringUtil.ClearCookie();
+                page.Response.Write("[" + StringUtil.GetCookie("user") + "]");
+                break;
             case "show": WebPage.Show(page, "saved \"ok\""); break;
             case "showredirect": WebPage.ShowAndRedirect(page, "done", "list.aspx"); break;
             case "redirect": WebPage.Redirect(page, "home.aspx"); break;
@@ -116,9 +120,16 @@ public class WebTests
     {
         string[] headers;
         Host.Value.Get("do=setcookie&v=张三 42", null, out headers);
-        var pair = DES.Encrypt("user", DESType.DESMR1) + "=" + DES.Encrypt("张三 42", DESType.DESMR3);
+        var name = DES.Encrypt("user", DESType.DESMR1);
+        var pair = name + "=" + DES.Encrypt("张三 42", DESType.DESMR3);
         Assert.Contains(headers, h => h.StartsWith("Set-Cookie: " + pair + ";"));
-        Assert.Contains("[张三 42][]", Get("do=getcookie", pair));
+        Assert.Contains("[张三 42][]", Host.Value.Get("do=getcookie", pair, out headers));
+        Assert.Contains(headers, h => h.StartsWith("Set-Cookie: " + name + "=;") && h.Contains("expires="));
+        Assert.Contains("[][]", Get("do=getcookie"));
+
+        Assert.Contains("[]", Host.Value.Get("do=clearall", pair + "; other=1", out headers));
+        foreach (var cookie in new[] { name, "other" })
+            Assert.Contains(headers, h => h.StartsWith("Set-Cookie: " + cookie + "=;") && h.Contains("expires="));
     }
 
     [Fact]

@@ -186,7 +186,7 @@ namespace RALROREL.Common.Utilities
                 delimitedText="";
                 string tmpDelimiter="";
                 if (this.delimiter.Equals(this.defaultDelimiter))
-                    tmpDelimiter = ",";
+                    tmpDelimiter = this.defaultDelimiter;
                 else
                     tmpDelimiter = this.Delimiter;
                 foreach (string strLine in this)
@@ -206,8 +206,8 @@ namespace RALROREL.Common.Utilities
                 delimitedText = value;
                 this.Clear();
                 string sTemp = this.Delimiter;
-                Regex splitWord = new Regex(sTemp);
-                foreach (string s in delimitedText.Split(sTemp.ToCharArray()))
+                Regex splitWord = new Regex(Regex.Escape(sTemp));
+                foreach (string s in splitWord.Split(delimitedText))
                 {
                     Add(s);
                 }

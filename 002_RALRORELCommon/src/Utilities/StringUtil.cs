@@ -108,6 +108,8 @@ namespace RALROREL.Common.Utilities
 		/// </summary>
 		public static void ClearCookie()
 		{
+			foreach (string name in HttpContext.Current.Request.Cookies.AllKeys)
+				HttpContext.Current.Response.Cookies[name].Expires = DateTime.Now.AddDays(-1);
 			HttpContext.Current.Request.Cookies.Clear();
 		}
 
@@ -118,7 +120,9 @@ namespace RALROREL.Common.Utilities
 		public static void ClearCookie(string name)
 		{
 			name = DES.Encrypt(name, DESType.DESMR1);
-			HttpContext.Current.Request.Cookies[name].Value=null;
+			HttpContext.Current.Response.Cookies[name].Expires = DateTime.Now.AddDays(-1);
+			if (HttpContext.Current.Request.Cookies[name] != null)
+				HttpContext.Current.Request.Cookies[name].Value=null;
 		}
 
 		/// <summary>
@@ -516,7 +520,7 @@ namespace RALROREL.Common.Utilities
 				return str;
   
 			return str1.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
-				Replace("\r", "&quot;").Replace("\n", "<br>");
+				Replace("\"", "&quot;").Replace("\n", "<br>");
 		}
 
 		/// <summary>
@@ -601,14 +605,14 @@ namespace RALROREL.Common.Utilities
 					{
 						rstr+=MyUnit1[i/4-1].ToString();
 					}
-					while (rstr.Substring(rstr.Length-2,1)==MyNumber[0].ToString())
+					while (rstr.Length>1 && rstr.Substring(rstr.Length-2,1)==MyNumber[0].ToString())
 					{
 						rstr=rstr.Substring(0,rstr.Length-2)+rstr.Substring(rstr.Length-1,1);
 					}   
 				}
-				if (mystr.Substring(mystr.Length-1,1).ToString()==MyNumber[0].ToString())
+				if (rstr.Substring(rstr.Length-1,1)==MyNumber[0].ToString())
 				{
-					rstr=mystr.Substring(0,mystr.Length-1);
+					rstr=(rstr.Length>1?rstr.Substring(0,rstr.Length-1):rstr)+MyUnit2[0].ToString();
 				}
 				for (int i=0;i<mystrdecimal.Length;i++)
 				{
@@ -649,7 +653,7 @@ namespace RALROREL.Common.Utilities
 			if (str1.Length <= 0)
 				return str;
 			return str1.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
-				Replace("\r", "&quot;").Replace("\n", "<br>");
+				Replace("\"", "&quot;").Replace("\n", "<br>");
 		}
 
 		/// <summary>
