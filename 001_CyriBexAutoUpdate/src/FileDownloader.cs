@@ -37,7 +37,10 @@ namespace CyriBex.AutoUpdate
                     {
                         var actual = HashUtil.Sha256(destPath);
                         if (!HashUtil.EqualsHash(actual, expectedHash))
+                        {
+                            File.Delete(destPath); // 坏文件不留作续传的起点
                             throw new Exception($"校验和不匹配: 期望 {expectedHash}, 实际 {actual}");
+                        }
                     }
 
                     FileCompleted?.Invoke(destPath);
@@ -77,6 +80,7 @@ namespace CyriBex.AutoUpdate
                 using (var fs = new FileStream(destPath, FileMode.OpenOrCreate, FileAccess.Write))
                 using (var stream = response.GetResponseStream())
                 {
+                    fs.SetLength(existing);
                     fs.Seek(existing, SeekOrigin.Begin);
                     var buffer = new byte[81920];
                     long downloaded = existing;

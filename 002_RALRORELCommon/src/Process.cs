@@ -94,6 +94,7 @@ namespace RALROREL.Common
             process.Start();
             if (WaitforExit)
                 process.WaitForExit();
+            process.Close();
         }
 
         /// <summary>

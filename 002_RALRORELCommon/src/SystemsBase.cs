@@ -125,7 +125,7 @@ namespace RALROREL.Common
 
         public static void SetImageList()
         {
-            if (BaseImageList == null) BaseImageList = new ImageList();
+            if (BaseImageList == null) BaseImageList = new ImageList(); else BaseImageList.Images.Clear();
             SetImageList(BaseImageList);
         }
         /// <summary>
@@ -142,9 +142,9 @@ namespace RALROREL.Common
             {
                 FileInfo file = new FileInfo(filestr);
                 // The key is the upper-case name without .ICO, e.g. pdf.ico becomes PDF, and
-                // GetImageIndex matches against it. Image.FromFile keeps each file open while its
-                // image lives.
-                imageList.Images.Add(file.Name.ToUpper().Replace(".ICO", ""), Image.FromFile(filestr));
+                // GetImageIndex matches against it. The icon is read whole, so the file is not kept
+                // open.
+                imageList.Images.Add(file.Name.ToUpper().Replace(".ICO", ""), new Icon(filestr));
             }
         }
         /// <summary>

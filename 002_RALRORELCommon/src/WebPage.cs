@@ -191,6 +191,7 @@ namespace RALROREL.Common
             JSBuilder.Append("  if(Boomer==null)\n");
             JSBuilder.Append("  {\n");
             JSBuilder.Append("   alert(\"对不起，因浏览器阻止了弹出窗口,无法进入系统！\")\n");
+            JSBuilder.Append("   return;\n");
             JSBuilder.Append("  }\n");
             JSBuilder.Append("  else\n");
             JSBuilder.Append("  {\n");

@@ -46,7 +46,7 @@ namespace MRUpdater
         private static void WaitForUnlock(string path, int waitSeconds)
         {
             if (!File.Exists(path)) return;
-            for (int i = 0; i < waitSeconds; i++)
+            for (int i = 0; i < waitSeconds * 2; i++)
             {
                 if (!IsLocked(path)) return;
                 Thread.Sleep(500);

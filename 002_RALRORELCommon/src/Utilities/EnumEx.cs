@@ -46,7 +46,12 @@ namespace RALROREL.Common.Utilities
 		public string GetEnumText(Enum value)
 		{
 			string strText=null;
-			EnumTextAttribute[] enumAttrs=value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(EnumTextAttribute),false) as EnumTextAttribute[];
+			System.Reflection.FieldInfo field=value.GetType().GetField(value.ToString());
+			if(field==null)
+			{
+				return strText;
+			}
+			EnumTextAttribute[] enumAttrs=field.GetCustomAttributes(typeof(EnumTextAttribute),false) as EnumTextAttribute[];
 			if(enumAttrs.Length>0)
 			{
 				strText=enumAttrs[0].Value;
