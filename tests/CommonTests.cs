@@ -351,6 +351,7 @@ public class CommonTests
         Assert.Equal("壹千零伍元整", StringUtil.MoneyLowToUp(1005m));
         Assert.Equal("贰拾元整", StringUtil.MoneyLowToUp(20m));
         Assert.Equal("零元伍角整", StringUtil.MoneyLowToUp(0.5m));
+        Assert.Equal("壹亿零伍元整", StringUtil.MoneyLowToUp(100000005m));
         Assert.Equal("", s.CStr(DBNull.Value));
         Assert.Equal("1", s.Trim(" 1 "));
         Assert.True(s.IsNullOrEmpty("  "));

@@ -601,7 +601,7 @@ namespace RALROREL.Common.Utilities
 					{
 						rstr+=MyNumber[intMyNumber].ToString()+MyUnit2[i].ToString();
 					}
-					if (i%4==0 && i!=0 && rstr.Substring(rstr.Length-1,1)!=MyUnit1[i/4-1].ToString() )
+					if (i%4==0 && i!=0 && rstr.Substring(rstr.Length-1,1)!=MyUnit1[i/4-1].ToString() && !mystr.Substring(0,mystr.Length-i).EndsWith("0000"))
 					{
 						rstr+=MyUnit1[i/4-1].ToString();
 					}
