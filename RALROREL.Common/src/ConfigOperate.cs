@@ -1,11 +1,6 @@
 using System;
-using System.Data.SqlClient;
 using System.Xml;
-using System.Configuration;
-using System.Web;
 using System.IO;
-using System.Windows.Forms;
-using System.Security.Cryptography;
 
 namespace RALROREL.Common
 {

@@ -1,4 +1,3 @@
-using System.Web;
 using System;
 using System.Text;
 using System.Security.Cryptography;

@@ -1,5 +1,3 @@
-using System.Web.UI.WebControls;
-
 namespace RALROREL.Common
 {
 	/// <summary>

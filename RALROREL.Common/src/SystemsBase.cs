@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Data;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using RALROREL.Common.Utilities;

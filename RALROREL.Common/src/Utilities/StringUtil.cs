@@ -1,9 +1,7 @@
 using System;
-using System.Data;
 using System.Text;
 using System.Security.Cryptography;
 using System.Xml;
-using System.Collections;
 using System.Web;
 using System.Reflection;
 
