@@ -10,7 +10,7 @@ namespace RALROREL.Common
         private bool ConfigIsHaveKey = false;
         private string message;
         private XmlElement xmlelement = null;
-        private XmlDocument xmldocumnet;
+        private XmlDocument xmldocument;
         private string ConfigFile = "";
         public string BasePath = "";
         public AppType Apptype;
@@ -84,9 +84,9 @@ namespace RALROREL.Common
         {
             try
             {
-                xmldocumnet = new XmlDocument();
-                xmldocumnet.Load(ConfigFile);
-                node = xmldocumnet.SelectSingleNode(@"//appSettings");
+                xmldocument = new XmlDocument();
+                xmldocument.Load(ConfigFile);
+                node = xmldocument.SelectSingleNode(@"//appSettings");
                 if (node == null)
                 {
                     message = "配置文件" + ConfigFile + "缺少<appSettings/>项";
@@ -110,7 +110,7 @@ namespace RALROREL.Common
             catch (Exception err)
             {
                 ConfigIsHaveKey = false;
-                message = "配置文件" + ConfigFile + "中获取" + key + "的value失败，" + err.Message.ToString();
+                message = "配置文件" + ConfigFile + "中获取" + key + "的value失败，" + err.Message;
             }
             return message;
         }
@@ -123,14 +123,14 @@ namespace RALROREL.Common
         /// <param name="value"></param>
         public void SetValue(string key, string value)
         {
-            string result = CheckConfigIsHaveKey(key);
-            xmldocumnet = new XmlDocument();
-            xmldocumnet.Load(ConfigFile);
-            node = xmldocumnet.SelectSingleNode(@"//appSettings");
+            CheckConfigIsHaveKey(key);
+            xmldocument = new XmlDocument();
+            xmldocument.Load(ConfigFile);
+            node = xmldocument.SelectSingleNode(@"//appSettings");
             if (node == null)
             {
-                node = xmldocumnet.SelectSingleNode(@"configuration");
-                xmlelement = xmldocumnet.CreateElement("appSettings");
+                node = xmldocument.SelectSingleNode(@"configuration");
+                xmlelement = xmldocument.CreateElement("appSettings");
                 node.AppendChild(xmlelement);
                 SaveConfigFile();
                 SetValue(key, value);
@@ -144,7 +144,7 @@ namespace RALROREL.Common
                 }
                 else
                 {
-                    xmlelement = xmldocumnet.CreateElement("add");
+                    xmlelement = xmldocument.CreateElement("add");
                     xmlelement.SetAttribute("key", key);
                     xmlelement.SetAttribute("value", value);
                     node.AppendChild(xmlelement);
@@ -173,7 +173,7 @@ namespace RALROREL.Common
                 using (XmlTextWriter xtw = new XmlTextWriter(ConfigFile, null))
                 {
                     xtw.Formatting = Formatting.Indented;
-                    xmldocumnet.WriteTo(xtw);
+                    xmldocument.WriteTo(xtw);
                     xtw.Flush();
                     xtw.Close();
                 }
@@ -200,12 +200,12 @@ namespace RALROREL.Common
         
             if (CheckXmlFileIsExists(ref xmlfile))
             {
-                xmldocumnet = new XmlDocument();
-                xmldocumnet.Load(xmlfile);
+                xmldocument = new XmlDocument();
+                xmldocument.Load(xmlfile);
                 if (Table == "")
-                    getxmlnodevalue(xmldocumnet.ChildNodes, Keys, ref result);
+                    getxmlnodevalue(xmldocument.ChildNodes, Keys, ref result);
                 else
-                getxmlnodevalue(xmldocumnet.ChildNodes, Table, Keys, ref result);
+                getxmlnodevalue(xmldocument.ChildNodes, Table, Keys, ref result);
             }
             return result;
 
@@ -217,7 +217,6 @@ namespace RALROREL.Common
                 if (nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     values = nodelist.Item(i).InnerText;
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -237,7 +236,6 @@ namespace RALROREL.Common
                         if (nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             values = nodelist.Item(i).ChildNodes[j].InnerText;
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
@@ -255,9 +253,9 @@ namespace RALROREL.Common
         public static string GetXmlValueforKey(string xmlfile, string Keys)
         {
             string result = "";
-            XmlDocument xmldocumnet = new XmlDocument();
-            xmldocumnet.Load(xmlfile);           
-            getxmlnodevalue(xmldocumnet.ChildNodes, Keys, ref result);           
+            XmlDocument xmldocument = new XmlDocument();
+            xmldocument.Load(xmlfile);           
+            getxmlnodevalue(xmldocument.ChildNodes, Keys, ref result);           
             return result;
 
         }
@@ -282,7 +280,6 @@ namespace RALROREL.Common
                 if (nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     nodelist.Item(i).InnerText = values;
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -302,7 +299,6 @@ namespace RALROREL.Common
                         if (nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             nodelist.Item(i).ChildNodes[j].InnerText = values;
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
@@ -321,13 +317,13 @@ namespace RALROREL.Common
         {
             if (CheckXmlFileIsExists(ref xmlfile))
             {
-                xmldocumnet = new XmlDocument();
-                xmldocumnet.Load(xmlfile);               
+                xmldocument = new XmlDocument();
+                xmldocument.Load(xmlfile);               
                 if (Table == "")
-                    setxmlvalues(xmldocumnet.ChildNodes, Keys, Values);
+                    setxmlvalues(xmldocument.ChildNodes, Keys, Values);
                 else
-                    setxmlvalues(xmldocumnet.ChildNodes, Table, Keys, Values);
-                xmldocumnet.Save(xmlfile);
+                    setxmlvalues(xmldocument.ChildNodes, Table, Keys, Values);
+                xmldocument.Save(xmlfile);
             }
  
         }
@@ -356,7 +352,6 @@ namespace RALROREL.Common
                 if (nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     nodelist.Item(i).RemoveAll();
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -376,7 +371,6 @@ namespace RALROREL.Common
                         if (nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             nodelist.Item(i).ChildNodes[j].RemoveAll();
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
@@ -398,8 +392,7 @@ namespace RALROREL.Common
 
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.Load(xmlfile);
-                XmlNodeList xnl = xmldoc.ChildNodes;
-                dropxmlbykey(xnl, Table, key);
+                dropxmlbykey(xmldoc.ChildNodes, Table, key);
                 xmldoc.Save(xmlfile);
             }
         }

@@ -19,7 +19,7 @@ namespace RALROREL.Common
         /// <param name="_fileName">檔名[使用相对路径表示]</param>
         public XMLOperate(string _fileName)
         {
-            this.fileName = XMLOperate.CheckXmlFile(_fileName);
+            this.fileName = CheckXmlFile(_fileName);
             mDoc = new XmlDocument();
             try
             {
@@ -147,7 +147,7 @@ namespace RALROREL.Common
         }
 
         /// <summary>
-        /// 獲得Xml文檔根節點下，鍵值為Kyes的值
+        /// 獲得Xml文檔根節點下，鍵值為Keys的值
         /// </summary>
         /// <param name="xmlfile">xml文檔的檔名</param>
         /// <param name="Keys">key鍵的值</param>
@@ -155,19 +155,19 @@ namespace RALROREL.Common
         [Obsolete]
         public static string GetXMLValueforKey(string xmlfile,string Keys)
         {
-            string valuse = "";
+            string values = "";
             string FileName = CheckXmlFile(xmlfile);
             if(FileName != "")
             {
                 XmlDataDocument doc = new XmlDataDocument();
                 doc.Load(FileName);
-                GetXmlNodeListKeyForValue(doc.ChildNodes,Keys,ref valuse);
+                GetXmlNodeListKeyForValue(doc.ChildNodes,Keys,ref values);
             }
-            return valuse;
+            return values;
         }
 
         /// <summary>
-        /// 獲得Xml文檔指定table下，鍵值為Kyes的值
+        /// 獲得Xml文檔指定table下，鍵值為Keys的值
         /// </summary>
         /// <param name="xmlfile">xml文檔的檔名</param>
         /// <param name="Table">Table節點名</param>
@@ -176,15 +176,15 @@ namespace RALROREL.Common
         [Obsolete]
         public static string GetXMLValueforKey(string xmlfile, string Table,string Keys)
         {
-            string valuse = "";
+            string values = "";
             string FileName = CheckXmlFile(xmlfile);
             if(FileName != "")
             {
                 XmlDataDocument doc = new XmlDataDocument();
                 doc.Load(FileName);
-                GetXmlNodeListKeyForValue(doc.ChildNodes,Table,Keys,ref valuse);
+                GetXmlNodeListKeyForValue(doc.ChildNodes,Table,Keys,ref values);
             }
-            return valuse;
+            return values;
         }
 
         /// <summary>
@@ -200,7 +200,6 @@ namespace RALROREL.Common
                 if(nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     values = nodelist.Item(i).InnerText;
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -229,7 +228,6 @@ namespace RALROREL.Common
                         if(nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             values = nodelist.Item(i).ChildNodes[j].InnerText;
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
@@ -298,7 +296,6 @@ namespace RALROREL.Common
                 if(nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     nodelist.Item(i).InnerText = values;
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -327,7 +324,6 @@ namespace RALROREL.Common
                         if(nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             nodelist.Item(i).ChildNodes[j].InnerText = values;
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
@@ -374,8 +370,7 @@ namespace RALROREL.Common
             {
                 XmlDocument doc = new XmlDocument();
                 doc.Load(FileName);
-                XmlNodeList xmlnodelist = doc.ChildNodes;
-                DeleteXMLNodeListKey(xmlnodelist,Table,key);
+                DeleteXMLNodeListKey(doc.ChildNodes,Table,key);
                 doc.Save(FileName);
             }
         }
@@ -392,7 +387,6 @@ namespace RALROREL.Common
                 if(nodelist.Item(i).Name.ToLower().Trim() == key.ToLower().Trim())
                 {
                     nodelist.Item(i).RemoveAll();
-                    i = nodelist.Count;
                     return true;
                 }
                 else
@@ -420,7 +414,6 @@ namespace RALROREL.Common
                         if(nodelist.Item(i).ChildNodes[j].Name.ToLower().Trim() == key.ToLower().Trim())
                         {
                             nodelist.Item(i).ChildNodes[j].RemoveAll();
-                            j = nodelist.Item(i).ChildNodes.Count;
                             return true;
                         }
                         else
