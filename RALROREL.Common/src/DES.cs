@@ -13,14 +13,14 @@ namespace RALROREL.Common
 
             switch (type)
             {
-                case 1:
+                case (int)DESType.DESMR1:
                     dstr = DeTransForm1(str);
                     break;
-                case 2:
+                case (int)DESType.DESMR2:
                     dstr = TransForm2(str);
 
                     break;
-                case 3:
+                case (int)DESType.DESMR3:
                     dstr = DeTransForm3(str);
 
                     break;
@@ -36,7 +36,6 @@ namespace RALROREL.Common
 
             StringBuilder bu = new StringBuilder();
             int decodeCount;
-            string tempCode;
             int splitLength;
             splitLength = str.Length / 4;
             string[] strChar = new String[splitLength];
@@ -58,9 +57,7 @@ namespace RALROREL.Common
             for (decodeCount = 0; decodeCount < splitLength; decodeCount++)
             {
 
-                tempCode = System.Int32.Parse(strChar[decodeCount], System.Globalization.NumberStyles.AllowHexSpecifier).ToString();
-                char var = (char)uint.Parse(tempCode);
-                bu.Append(var);
+                bu.Append((char)int.Parse(strChar[decodeCount], System.Globalization.NumberStyles.AllowHexSpecifier));
             }
 
 
@@ -69,40 +66,37 @@ namespace RALROREL.Common
         }
         public static string Decrypt(string str, DESType destype)
         {
-            return Decrypt(str, destype.GetHashCode());
+            return Decrypt(str, (int)destype);
         }
         private static string DeTransForm1(string str)
         {
             int num = 0;
             StringBuilder bu = new StringBuilder();
-            string t = str;
+            foreach (char c in str)
             {
-                foreach (char c in t)
+                switch (num % 6)
                 {
-                    switch (num % 6)
-                    {
-                        case 0:
-                            bu.Append((char)(c - 1));
-                            break;
-                        case 1:
-                            bu.Append((char)(c - 5));
-                            break;
-                        case 2:
-                            bu.Append((char)(c - 7));
-                            break;
-                        case 3:
-                            bu.Append((char)(c - 2));
-                            break;
-                        case 4:
-                            bu.Append((char)(c - 4));
-                            break;
-                        case 5:
-                            bu.Append((char)(c - 9));
-                            break;
+                    case 0:
+                        bu.Append((char)(c - 1));
+                        break;
+                    case 1:
+                        bu.Append((char)(c - 5));
+                        break;
+                    case 2:
+                        bu.Append((char)(c - 7));
+                        break;
+                    case 3:
+                        bu.Append((char)(c - 2));
+                        break;
+                    case 4:
+                        bu.Append((char)(c - 4));
+                        break;
+                    case 5:
+                        bu.Append((char)(c - 9));
+                        break;
 
-                    }
-                    num = num + 1;
                 }
+                num = num + 1;
             }
             return bu.ToString();
         }
@@ -111,34 +105,31 @@ namespace RALROREL.Common
         {
             int num = 0;
             StringBuilder bu = new StringBuilder();
-            string t = str;
+            foreach (char c in str)
             {
-                foreach (char c in t)
+                switch (num % 6)
                 {
-                    switch (num % 6)
-                    {
-                        case 0:
-                            bu.Append((char)(c - 3));
-                            break;
-                        case 1:
-                            bu.Append((char)(c - 6));
-                            break;
-                        case 2:
-                            bu.Append((char)(c - 8));
-                            break;
-                        case 3:
-                            bu.Append((char)(c - 7));
-                            break;
-                        case 4:
-                            bu.Append((char)(c - 5));
-                            break;
-                        case 5:
-                            bu.Append((char)(c - 2));
-                            break;
+                    case 0:
+                        bu.Append((char)(c - 3));
+                        break;
+                    case 1:
+                        bu.Append((char)(c - 6));
+                        break;
+                    case 2:
+                        bu.Append((char)(c - 8));
+                        break;
+                    case 3:
+                        bu.Append((char)(c - 7));
+                        break;
+                    case 4:
+                        bu.Append((char)(c - 5));
+                        break;
+                    case 5:
+                        bu.Append((char)(c - 2));
+                        break;
 
-                    }
-                    num = num + 1;
                 }
+                num = num + 1;
             }
             return bu.ToString();
         }
@@ -147,15 +138,15 @@ namespace RALROREL.Common
 
             switch (type)
             {
-                case 1:
+                case (int)DESType.DESMR1:
                     return TransForm1(str);
-                case 2:
+                case (int)DESType.DESMR2:
                     return TransForm2(str);
-                case 3:
+                case (int)DESType.DESMR3:
                     return TransForm3(str);
-                case 5:
+                case (int)DESType.DESMD5:
                     return Encrypt(str, "md5");
-                case 6:
+                case (int)DESType.DESSHA1:
                     return Encrypt(str, "sha1");
                 default:
                     return null;
@@ -171,8 +162,7 @@ namespace RALROREL.Common
         {
             string dstr = EN(estr, destype);
             StringBuilder bu = new StringBuilder();
-            string t = dstr;
-            foreach (char c in t)
+            foreach (char c in dstr)
             {
                 bu.Append(Convert.ToString((int)c, 16).PadLeft(4, '0'));
             }
@@ -181,17 +171,16 @@ namespace RALROREL.Common
 
         public static string Encrypt(string estr, DESType destype)
         {
-            return Encrypt(estr, destype.GetHashCode());
+            return Encrypt(estr, (int)destype);
         }
 
 
         private static string Encrypt(string str, string type)
         {
 
-            string dstr = EN(str, 2);
+            string dstr = EN(str, (int)DESType.DESMR2);
             StringBuilder bu = new StringBuilder();
-            string t = dstr;
-            foreach (char c in t)
+            foreach (char c in dstr)
             {
                 bu.Append(Convert.ToString((int)c, 16).PadLeft(4, '0'));
             }
@@ -223,9 +212,9 @@ namespace RALROREL.Common
             {
                 MD5CryptoServiceProvider md5Provider = new MD5CryptoServiceProvider();
                 byte[] buffer = md5Provider.ComputeHash(fs);
-                string resule = BitConverter.ToString(buffer);
-                resule = resule.Replace("-", "");
-                return resule;//32位大写，如果用ToString()方法则是小写  
+                string result = BitConverter.ToString(buffer);
+                result = result.Replace("-", "");
+                return result;//32位大写，如果用ToString()方法则是小写  
             }
         }
 
@@ -257,34 +246,31 @@ namespace RALROREL.Common
         {
             int num = 0;
             StringBuilder bu = new StringBuilder();
-            string t = str;
+            foreach (char c in str)
             {
-                foreach (char c in t)
+                switch (num % 6)
                 {
-                    switch (num % 6)
-                    {
-                        case 0:
-                            bu.Append((char)(c + 1));
-                            break;
-                        case 1:
-                            bu.Append((char)(c + 5));
-                            break;
-                        case 2:
-                            bu.Append((char)(c + 7));
-                            break;
-                        case 3:
-                            bu.Append((char)(c + 2));
-                            break;
-                        case 4:
-                            bu.Append((char)(c + 4));
-                            break;
-                        case 5:
-                            bu.Append((char)(c + 9));
-                            break;
+                    case 0:
+                        bu.Append((char)(c + 1));
+                        break;
+                    case 1:
+                        bu.Append((char)(c + 5));
+                        break;
+                    case 2:
+                        bu.Append((char)(c + 7));
+                        break;
+                    case 3:
+                        bu.Append((char)(c + 2));
+                        break;
+                    case 4:
+                        bu.Append((char)(c + 4));
+                        break;
+                    case 5:
+                        bu.Append((char)(c + 9));
+                        break;
 
-                    }
-                    num = num + 1;
                 }
+                num = num + 1;
             }
             return bu.ToString();
         }
@@ -292,18 +278,15 @@ namespace RALROREL.Common
         {
             uint asx = 0;
             StringBuilder bu = new StringBuilder();
-            str = DES.Reverse(str);
-            string t = str;
+            str = Reverse(str);
+            foreach (char c in str)
             {
-                foreach (char c in t)
-                {
-                    asx = (uint)c;
-                    if (asx > 255)
-                        asx = (asx >> 8) + ((asx & 255) << 8);
-                    else
-                        asx = (asx >> 4) + ((asx & 255) << 4);
-                    bu.Append((char)asx);
-                }
+                asx = (uint)c;
+                if (asx > 255)
+                    asx = (asx >> 8) + ((asx & 255) << 8);
+                else
+                    asx = (asx >> 4) + ((asx & 255) << 4);
+                bu.Append((char)asx);
             }
             return bu.ToString();
         }
@@ -312,34 +295,31 @@ namespace RALROREL.Common
         {
             int num = 0;
             StringBuilder bu = new StringBuilder();
-            string t = str;
+            foreach (char c in str)
             {
-                foreach (char c in t)
+                switch (num % 6)
                 {
-                    switch (num % 6)
-                    {
-                        case 0:
-                            bu.Append((char)(c + 3));
-                            break;
-                        case 1:
-                            bu.Append((char)(c + 6));
-                            break;
-                        case 2:
-                            bu.Append((char)(c + 8));
-                            break;
-                        case 3:
-                            bu.Append((char)(c + 7));
-                            break;
-                        case 4:
-                            bu.Append((char)(c + 5));
-                            break;
-                        case 5:
-                            bu.Append((char)(c + 2));
-                            break;
+                    case 0:
+                        bu.Append((char)(c + 3));
+                        break;
+                    case 1:
+                        bu.Append((char)(c + 6));
+                        break;
+                    case 2:
+                        bu.Append((char)(c + 8));
+                        break;
+                    case 3:
+                        bu.Append((char)(c + 7));
+                        break;
+                    case 4:
+                        bu.Append((char)(c + 5));
+                        break;
+                    case 5:
+                        bu.Append((char)(c + 2));
+                        break;
 
-                    }
-                    num = num + 1;
                 }
+                num = num + 1;
             }
             return bu.ToString();
         }
