@@ -83,7 +83,7 @@ namespace RALROREL.Common.Utilities
         /// <param name="value"></param>
         protected override void OnInsert(int index, Object value)
         {
-            if (value.GetType() != System.Type.GetType("System.String"))
+            if (value.GetType() != typeof(string))
             {
                 throw new ArgumentException("value 参数应为 string 类型.", "value");
             }
@@ -96,7 +96,7 @@ namespace RALROREL.Common.Utilities
         /// <param name="value"></param>
         protected override void OnRemove(int index, Object value)
         {
-            if (value.GetType() != System.Type.GetType("System.String"))
+            if (value.GetType() != typeof(string))
             {
                 throw new ArgumentException("value 参数应为 string 类型.", "value");
             }
@@ -111,7 +111,7 @@ namespace RALROREL.Common.Utilities
         /// <param name="newValue"></param>
         protected override void OnSet(int index, Object oldValue, Object newValue)
         {
-            if (newValue.GetType() != System.Type.GetType("System.String"))
+            if (newValue.GetType() != typeof(string))
             {
                 throw new ArgumentException("value 参数应为 string 类型.", "newValue");
             }
@@ -120,7 +120,7 @@ namespace RALROREL.Common.Utilities
 
         protected override void OnValidate(Object value)
         {
-            if (value.GetType() != System.Type.GetType("System.String"))
+            if (value.GetType() != typeof(string))
             {
                 throw new ArgumentException("value 参数应为 string 类型.");
             }
@@ -205,8 +205,7 @@ namespace RALROREL.Common.Utilities
             {
                 delimitedText = value;
                 this.Clear();
-                string sTemp = this.Delimiter;
-                Regex splitWord = new Regex(Regex.Escape(sTemp));
+                Regex splitWord = new Regex(Regex.Escape(this.Delimiter));
                 foreach (string s in splitWord.Split(delimitedText))
                 {
                     Add(s);

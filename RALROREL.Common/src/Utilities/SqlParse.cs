@@ -28,35 +28,35 @@ namespace RALROREL.Common.Utilities
 			//去掉首尾空格
 			strFields = StringUtil.Instance.Trim(strFields); 
 			if(strFields=="") {return "";}
-			string[] rs_fildList = strFields.Split(',');
+			string[] rs_fieldList = strFields.Split(',');
 			//将所有的字段分割开，以大写形式加入列表
-			for(int i=0;i<rs_fildList.Length;i++)
+			for(int i=0;i<rs_fieldList.Length;i++)
 			{
-				string curFildName = StringUtil.Instance.Trim(rs_fildList[i]).ToUpper();
-				if(curFildName == "") {continue;}
+				string curFieldName = StringUtil.Instance.Trim(rs_fieldList[i]).ToUpper();
+				if(curFieldName == "") {continue;}
 
 				//处理 某字段 As 别名
-				int startIndex = curFildName.IndexOf("AS ",0);
+				int startIndex = curFieldName.IndexOf("AS ",0);
 				if(startIndex >=0 )
 				{
-					curFildName = curFildName.Substring(startIndex+2);
+					curFieldName = curFieldName.Substring(startIndex+2);
 				}
 				else
 				{
 					//处理 表名.字段名
-					string [] fildItems = curFildName.Split('.');
-					if(fildItems.Length >=2 )
+					string [] fieldItems = curFieldName.Split('.');
+					if(fieldItems.Length >=2 )
 					{
-						curFildName = fildItems[1].Trim();
+						curFieldName = fieldItems[1].Trim();
 					}
 					else
 					{
-						curFildName=fildItems[0].Trim();
+						curFieldName=fieldItems[0].Trim();
 					}
 				}
 
 				//拼接字符串
-				StringUtil.Instance.AppandStringBySeparator(object_strBuilder,curFildName,",");
+				StringUtil.Instance.AppandStringBySeparator(object_strBuilder,curFieldName,",");
 			}
 
 			return object_strBuilder.ToString();	
@@ -147,15 +147,11 @@ namespace RALROREL.Common.Utilities
 		/// <returns></returns>
 		public string GetTotalCountStrBySQL(string strSQL)
 		{
-			string object_SQL = strSQL;
-
-			int i=0;
-               	
 			//先去掉order语句
-			i = strSQL.ToLower().LastIndexOf(" order by "); //如果有ORDER字句，则清除
+			int i = strSQL.ToLower().LastIndexOf(" order by "); //如果有ORDER字句，则清除
 			if(i > 0)
 			{
-				strSQL = object_SQL.Substring(0,i) ;
+				strSQL = strSQL.Substring(0,i) ;
 			}				
 			
 			return "Select count(*) from ("+ strSQL +") TB_Temp";

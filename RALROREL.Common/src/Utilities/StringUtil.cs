@@ -164,7 +164,6 @@ namespace RALROREL.Common.Utilities
 			{
 				return Result;
 			}
-			datestr = string.IsInterned(datestr);
 			if (datestr == "0")
 			{
 				return "星期日";
@@ -340,7 +339,7 @@ namespace RALROREL.Common.Utilities
 			str=str.Replace(" ","&nbsp;&nbsp;");
 			str=str.Replace("<","&lt;");
 			str=str.Replace(">","&gt;");
-			str=str.Replace('\n'.ToString(),"<br>");			
+			str=str.Replace("\n","<br>");			
 			return str;
 		}
 
@@ -380,7 +379,7 @@ namespace RALROREL.Common.Utilities
 			try
 			{
 				name = DES.Encrypt(name, DESType.DESMR1);
-				cookie = HttpContext.Current.Request.Cookies[name].Value.ToString();
+				cookie = HttpContext.Current.Request.Cookies[name].Value;
 				cookie = DES.Decrypt(cookie, DESType.DESMR3);
 				return cookie;
 			}
@@ -481,15 +480,15 @@ namespace RALROREL.Common.Utilities
 		/// <returns></returns>
 		public XmlNodeList GetXMLNodes(string strXMLPath, string strTagName)
 		{
-			XmlTextReader objXMLTResader = null;
+			XmlTextReader objXMLTReader = null;
 			try
 			{
 				XmlDocument xmlDoc = new XmlDocument();
 				xmlDoc.XmlResolver = null;
 				
-				objXMLTResader = new XmlTextReader(strXMLPath);
-				objXMLTResader.XmlResolver = null;
-				xmlDoc.Load(objXMLTResader);
+				objXMLTReader = new XmlTextReader(strXMLPath);
+				objXMLTReader.XmlResolver = null;
+				xmlDoc.Load(objXMLTReader);
 
 				return xmlDoc.GetElementsByTagName(strTagName);
 			}
@@ -499,9 +498,9 @@ namespace RALROREL.Common.Utilities
 			}
 			finally
 			{
-				if(objXMLTResader != null)
+				if(objXMLTReader != null)
 				{
-					objXMLTResader.Close();
+					objXMLTReader.Close();
 				}
 			}
 		}
@@ -513,11 +512,10 @@ namespace RALROREL.Common.Utilities
 		/// <returns></returns>
 		public static string inHTML(string str)
 		{
-			string str1 = str;
-			if (str1.Length <= 0)
+			if (str.Length <= 0)
 				return str;
   
-			return str1.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
+			return str.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
 				Replace("\"", "&quot;").Replace("\n", "<br>");
 		}
 
@@ -647,10 +645,9 @@ namespace RALROREL.Common.Utilities
 		/// <returns></returns>
 		public static string outHTML(string str)
 		{
-			string str1 = str;
-			if (str1.Length <= 0)
+			if (str.Length <= 0)
 				return str;
-			return str1.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
+			return str.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").
 				Replace("\"", "&quot;").Replace("\n", "<br>");
 		}
 
@@ -707,7 +704,7 @@ namespace RALROREL.Common.Utilities
 			int appointStringLength=appointString.Length;
 			int sourceStringLength=sourceString.Length;
 
-			//any string empty
+			//source shorter than the substring, or either of them empty
 			if(sourceStringLength < appointStringLength) return -1;
 			if(sourceStringLength == 0 || appointStringLength == 0) return -2;
 
@@ -725,14 +722,14 @@ namespace RALROREL.Common.Utilities
 			}
 			else if ( type == "replace" )
 			{
-				//clear style type strings.replace()
+				//remove every occurrence with string.Replace()
 				sourceString = sourceString.Replace(appointString, string.Empty);
-				//compute inclation original string return
+				//the length removed, divided by the substring's length
 				number = ( sourceStringLength - sourceString.Length ) / appointStringLength ;
 			}
 			else if ( type == "split" )
 			{
-				//clear style type string.split()
+				//split on the substring: one more piece than occurrences
 				number = sourceString.Split( new string [] {appointString}, StringSplitOptions.None ).Length - 1;
 			}
 			return number;
