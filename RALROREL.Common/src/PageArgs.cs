@@ -80,7 +80,7 @@ namespace RALROREL.Common
                     return (((this.CurrentPageIndex - 1) / 100) * 100) + 1;
                 }
                 else
-                    return ((int)(this.CurrentPageIndex / 100) * 100) + 1;
+                    return ((this.CurrentPageIndex / 100) * 100) + 1;
             }
         }
 
@@ -99,12 +99,12 @@ namespace RALROREL.Common
                 // Ceiling division, e.g. 45 records at 20 per page gives 3 pages and 0 records
                 // gives 0. A zero RecordCountPerPage throws DivideByZeroException. Only
                 // TotalRecordCount counts here, not RecordCount.
-                int num1 = (TotalRecordCount / recordCountPerPage);
-                if ((num1 * recordCountPerPage) < this.TotalRecordCount)
+                int pages = (TotalRecordCount / recordCountPerPage);
+                if ((pages * recordCountPerPage) < this.TotalRecordCount)
                 {
-                    num1++;
+                    pages++;
                 }
-                return num1;
+                return pages;
             }
         }
 

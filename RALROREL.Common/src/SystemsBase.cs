@@ -96,8 +96,8 @@ namespace RALROREL.Common
                 AppRunPath = Config.BasePath;
                 ProjectName = Config.GetValue("ProjectName");
                 // Only the exact lowercase "true" enables these; "True" or "1" count as false.
-                DebugType = (Config.GetValue("DebugType") == "true" ? true : false);
-                IsUserVirthPath = (Config.GetValue("IsUserVirthPath") == "true" ? true : false);
+                DebugType = Config.GetValue("DebugType") == "true";
+                IsUserVirthPath = Config.GetValue("IsUserVirthPath") == "true";
                 VirthDir = Config.GetValue("Virtualdir");
                 StartPage = Config.GetValue("StartPage");
                 // An empty UploadUrl keeps the built-in default.
@@ -150,17 +150,17 @@ namespace RALROREL.Common
         /// </summary>
         public static int GetImageIndex(string FileName)
         {
-            string extionsion = "";
+            string extension = "";
             // The extension is the text after the last dot, and only when a dot appears after the
             // first character, so ".bashrc" has none. The three folder words map to the key
             // "Directory", so a Directory.ico is needed for folders.
             if (FileName.IndexOf(".") > 0)
             {
-                extionsion = FileName.Split('.')[FileName.Split('.').Length - 1];
+                extension = FileName.Split('.')[FileName.Split('.').Length - 1];
             }
             else if (FileName == "目录" || FileName == "Directory" || FileName == "文件夹")
             {
-                extionsion = "Directory";
+                extension = "Directory";
             }
             // No match, or no extension, gives 0, so the first icon loaded also serves as the
             // default. The match ignores case, and SetImageList must have filled BaseImageList
@@ -168,7 +168,7 @@ namespace RALROREL.Common
             int ImageIndex = 0;
             foreach (string key in BaseImageList.Images.Keys)
             {
-                if (extionsion.ToUpper() == key.ToUpper()) ImageIndex = BaseImageList.Images.IndexOfKey(key);
+                if (extension.ToUpper() == key.ToUpper()) ImageIndex = BaseImageList.Images.IndexOfKey(key);
             }
             return ImageIndex;
         }
