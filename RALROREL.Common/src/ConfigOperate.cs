@@ -174,8 +174,6 @@ namespace RALROREL.Common
                 {
                     xtw.Formatting = Formatting.Indented;
                     xmldocument.WriteTo(xtw);
-                    xtw.Flush();
-                    xtw.Close();
                 }
             }
             catch (Exception err)

@@ -184,11 +184,7 @@ namespace RALROREL.Common.Utilities
             get
             {
                 delimitedText="";
-                string tmpDelimiter="";
-                if (this.delimiter.Equals(this.defaultDelimiter))
-                    tmpDelimiter = this.defaultDelimiter;
-                else
-                    tmpDelimiter = this.Delimiter;
+                string tmpDelimiter = this.Delimiter;
                 foreach (string strLine in this)
                 {
                     delimitedText= delimitedText + strLine + tmpDelimiter;
